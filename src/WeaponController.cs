@@ -171,6 +171,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		// applied, but a later SetWeapon with that name is ignored.
 		m_currWeaponName = setActiveWeaponNameOnStart;
 		character.eventOnSlideOnChar += SlideOnChar;
+		sliderController.AddListener(this);
 	}
 	
 	// Update is called once per frame
