@@ -42,11 +42,12 @@ public class StoreController : Singleton<StoreController> {
         }
         m_isHideStore = false;
         Singleton<MoceanController>.Instance.ShowWhenOpenStore();
-        if (OnShowStore != null) {
-            OnShowStore();
-        }
+        // The windows close first, so a round that closing them resumes is paused again by OnShowStore.
         if (GuiEventer.OnShowStore != null) {
             GuiEventer.OnShowStore();
+        }
+        if (OnShowStore != null) {
+            OnShowStore();
         }
     }
 
