@@ -338,14 +338,8 @@ public static class Scene
         GuiWeaponButton knifeButton = WeaponButton("KnifeButton", stuckPage, "knife", 50, false);
         GuiWeaponButton brickButton = WeaponButton("BrickButton", bouncePage, "brick", 0, true);
         GuiWeaponButton pistolButton = WeaponButton("PistolButton", shootPage, "pistol", 300, false);
-        GameObject hearts3 = Button("Hearts3Button", heartsPage);
-        GuiBayHeartButton pack3 = hearts3.AddComponent<GuiBayHeartButton>();
-        pack3.price = 30;
-        pack3.heartCount = 3;
-        GameObject hearts10 = Button("Hearts10Button", heartsPage);
-        GuiBayHeartButton pack10 = hearts10.AddComponent<GuiBayHeartButton>();
-        pack10.price = 80;
-        pack10.heartCount = 10;
+        GameObject hearts3 = HeartPack("Hearts3Button", heartsPage, 30, 3);
+        GameObject hearts10 = HeartPack("Hearts10Button", heartsPage, 80, 10);
         StoreController store = storeGo.AddComponent<StoreController>();
         store.storeWindow = storeWindow;
         store.mainTabController = mainTabs;
@@ -481,6 +475,15 @@ public static class Scene
         button.weaponName = weaponName;
         button.price = price;
         button.isBought = isBought;
+        return button;
+    }
+
+    private static GameObject HeartPack(string name, GameObject page, int price, int heartCount)
+    {
+        GameObject button = Button(name, page);
+        GuiBayHeartButton pack = button.AddComponent<GuiBayHeartButton>();
+        pack.price = price;
+        pack.heartCount = heartCount;
         return button;
     }
 

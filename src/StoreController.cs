@@ -37,6 +37,7 @@ public class StoreController : Singleton<StoreController> {
             mainTabController.SelectTab(tabButtonName);
         }
         if (weaponTabButtonName != string.Empty) {
+            // A weapon tab is shown on the weapons page, the first main tab.
             mainTabController.SelectTab(mainTabController.tabButtons[0].name);
             weaponTabController.SelectTab(weaponTabButtonName);
         }

@@ -62,6 +62,7 @@ public class Weapon : MonoBehaviour {
         if (sliderTouch == null) {
             return;
         }
+        // Until the finger is seen again, it is where the swipe was reported.
         if (m_slideEndPos == Vector3.zero) {
             m_slideEndPos = sliderTouch.beginPos;
         }

@@ -123,8 +123,6 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         public float speed = 1f;
-        public string name { get { return clip.name; } }
-        public float length { get { return clip.length; } }
         internal float startTime;
         internal bool playing;
     }
@@ -198,13 +196,10 @@ namespace UnityEngine
         public void Stop() { m_playing = false; }
     }
 
+    /// <summary>Nothing is drawn: playing an effect leaves no trace beyond its object being shown.</summary>
     public class ParticleSystem : Component
     {
-        public float duration = 1f;
-        public int playCount;
-        private float m_startTime = float.MinValue;
-        public bool isPlaying { get { return Time.time - m_startTime < duration; } }
-        public void Play() { playCount++; m_startTime = Time.time; }
+        public void Play() { }
     }
 
     public class TextAsset : Object

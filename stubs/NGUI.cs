@@ -36,7 +36,7 @@ public abstract class UITweener : MonoBehaviour
     public float duration = 1f;
     public GameObject eventReceiver;
     public string callWhenFinished;
-    public float tweenFactor;
+    private float m_factor;
     private bool m_forward = true;
 
     public void Play(bool forward)
@@ -48,9 +48,9 @@ public abstract class UITweener : MonoBehaviour
     void Update()
     {
         float delta = duration > 0 ? Time.unscaledDeltaTime / duration : 1f;
-        tweenFactor = Mathf.Clamp01(tweenFactor + (m_forward ? delta : -delta));
-        OnUpdate(tweenFactor);
-        if (tweenFactor == (m_forward ? 1f : 0f))
+        m_factor = Mathf.Clamp01(m_factor + (m_forward ? delta : -delta));
+        OnUpdate(m_factor);
+        if (m_factor == (m_forward ? 1f : 0f))
         {
             enabled = false;
             if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished)) eventReceiver.SendMessage(callWhenFinished, this);

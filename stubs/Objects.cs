@@ -26,7 +26,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public override bool Equals(object o) { return ReferenceEquals(this, o); }
         public override int GetHashCode() { return base.GetHashCode(); }
-        public override string ToString() { return name; }
         private static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
 
         public static Object Instantiate(Object original) { return Engine.Clone(original); }
@@ -169,13 +168,11 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.transform; } }
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-        public string tag { get { return m_gameObject.tag; } }
         public Collider collider { get { return m_gameObject.collider; } }
         public Renderer renderer { get { return m_gameObject.renderer; } }
         public Animation animation { get { return m_gameObject.animation; } }
         public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
         public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
-        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>() where T : Component { return m_gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return m_gameObject.GetComponentsInChildren<T>(); }

@@ -18,9 +18,6 @@ namespace UnityEngine
         public ContactPoint[] contacts;
         public Vector3 relativeVelocity;
         public Vector3 impactForceSum;
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public struct RaycastHit
@@ -29,7 +26,6 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     /// <summary>

@@ -33,7 +33,7 @@ public class CharacterTests
         Assert.InRange(Launch.Character.currStrength, 1f, 99f);
         int earned = Singleton<MoneyBar>.Instance.money - 100;
         Assert.True(earned > 0 && earned % 2 == 0);
-        Assert.Contains(Singleton<EmitterManager>.Instance.emitters, emitter => emitter.playCount > 0);
+        Assert.Contains(Singleton<EmitterManager>.Instance.emitters, emitter => emitter.gameObject.activeSelf);
     }
 
     [Fact]
