@@ -59,6 +59,7 @@ public class CharacterTests
         Assert.Equal(1.7f, Bone("Head").position.y, 2);
         Assert.Equal(Launch.Character.transform, Bone("Head").parent);
         Assert.True(Launch.Character.bodyHead.isKinematic);
+        Assert.True(Launch.Character.animation.IsPlaying("idle"));
     }
 
     [Fact]
