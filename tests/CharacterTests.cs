@@ -135,8 +135,8 @@ public class CharacterTests
         Game game = Launch.Played("WeaponBought_knife\t1", "currWeapon\tknife");
         Assert.False(Launch.Shows("DecalTargets"));
         Assert.False(Launch.Shows("CameraTarget"));
-        Assert.Equal(1, Bone("Spine").GetComponentsInChildren<Renderer>().Length);
-        Assert.Equal(1, Bone("Head").GetComponentsInChildren<Renderer>().Length);
+        Assert.Single(Bone("Spine").GetComponentsInChildren<Renderer>());
+        Assert.Single(Bone("Head").GetComponentsInChildren<Renderer>());
         Assert.Equal(new Vector3(0, 1.2f, 6f), Camera.main.transform.position);
         Assert.False(Camera.main.orthographic);
         Launch.Run(game, "tap 150 300", "wait 1");
