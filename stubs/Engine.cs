@@ -73,7 +73,6 @@ namespace UnityEngine
             }
             if (Time.deltaTime > 0)
             {
-                Time.fixedDeltaTime = Time.deltaTime;
                 RunPhase(all, "FixedUpdate");
                 Physics.Simulate(Time.deltaTime);
             }

@@ -51,6 +51,8 @@ namespace UnityEngine
         internal static void Simulate(float dt)
         {
             List<Rigidbody> bodies = All<Rigidbody>();
+            Dictionary<Rigidbody, int> order = new Dictionary<Rigidbody, int>();
+            for (int i = 0; i < bodies.Count; i++) order[bodies[i]] = i;
             Dictionary<Rigidbody, Vector3> before = new Dictionary<Rigidbody, Vector3>();
             foreach (Rigidbody rb in bodies)
             {
@@ -77,7 +79,7 @@ namespace UnityEngine
                 {
                     Rigidbody other = b.attachedRigidbody;
                     if (b == a || a.transform.root == b.transform.root) continue;
-                    if (other != null && bodies.IndexOf(other) < bodies.IndexOf(rb)) continue;
+                    if (other != null && order[other] < order[rb]) continue;
                     if (!a.bounds.Intersects(b.bounds, 0.001f)) continue;
                     Tuple<Collider, Collider> pair = Tuple.Create(a, b);
                     touching.Add(pair);
