@@ -128,11 +128,11 @@ public static class Scene
         Box(ground, 40f, 1f, 10f);
         ScreenColliders screen = location.AddComponent<ScreenColliders>();
         screen.numLocationLayer = LayerLocation;
-        screen.left = Box(Obj("LeftWall", location, -5.5f, 5f, 0), 1f, 20f, 10f);
-        screen.right = Box(Obj("RightWall", location, 5.5f, 5f, 0), 1f, 20f, 10f);
+        screen.left = Box(Obj("LeftWall", location, 5.5f, 5f, 0), 1f, 20f, 10f);
+        screen.right = Box(Obj("RightWall", location, -5.5f, 5f, 0), 1f, 20f, 10f);
         screen.top = Box(Obj("TopWall", location, 0, 5f, 0), 12f, 1f, 10f);
-        screen.bodyLeft = Box(Obj("BodyLeft", location, -3f, 1f, 0), 1f, 2f, 1f);
-        screen.bodyRight = Box(Obj("BodyRight", location, 3f, 1f, 0), 1f, 2f, 1f);
+        screen.bodyLeft = Box(Obj("BodyLeft", location, 3f, 1f, 0), 1f, 2f, 1f);
+        screen.bodyRight = Box(Obj("BodyRight", location, -3f, 1f, 0), 1f, 2f, 1f);
         screen.bodyLeft.enabled = false;
         screen.bodyRight.enabled = false;
         return location;

@@ -57,14 +57,16 @@ public class RagdollToAnim : MonoBehaviour {
         
         Vector3 pos = relativeTransform.position;
         
-        // The position is clamped between the body colliders, widened by borderMarginToRelTrans.
+        // The position is pushed outside the body colliders by borderMarginToRelTrans. Note the
+        // left check clamps to at most the left border and the right check to at least the right
+        // border, in that order.
         float leftBorder = Singleton<ScreenColliders>.Instance.bodyLeft.collider.bounds.min.x - borderMarginToRelTrans;
-        if(pos.x < leftBorder) {
+        if(pos.x > leftBorder) {
             pos.x = leftBorder;            
         }
         
         float rightBorder = Singleton<ScreenColliders>.Instance.bodyRight.collider.bounds.max.x + borderMarginToRelTrans;
-        if(pos.x > rightBorder) {
+        if(pos.x < rightBorder) {
             pos.x = rightBorder;            
         }
         

@@ -14,11 +14,11 @@ public class ScreenColliders : Singleton<ScreenColliders> {
     public int numLocationLayer;
 
     public float MinPositionX() {
-        return left.bounds.max.x;
+        return right.bounds.max.x;
     }
 
     public float MaxPositionX() {
-        return right.bounds.min.x;
+        return left.bounds.min.x;
     }
 
     public float MaxPositionY() {
@@ -26,7 +26,7 @@ public class ScreenColliders : Singleton<ScreenColliders> {
     }
 
     public Vector3 CorrectPoisition(Vector3 pos, float marginLeft, float marginRight, float marginTop) {
-        pos.x = Mathf.Clamp(pos.x, MinPositionX() + marginLeft, MaxPositionX() - marginRight);
+        pos.x = Mathf.Clamp(pos.x, MinPositionX() + marginRight, MaxPositionX() - marginLeft);
         pos.y = Mathf.Min(pos.y, MaxPositionY() - marginTop);
         return pos;
     }

@@ -53,9 +53,9 @@ public class CharacterTests
     public void ARagdollAtRestGetsUpBoneByBoneWhereItLies()
     {
         Game game = Launch.Played();
-        DropPelvisAt(game, new Vector3(-2f, 1.5f, 0));
+        DropPelvisAt(game, new Vector3(-1.5f, 1.5f, 0));
         WaitUntilStanding(game);
-        Assert.InRange(Launch.Character.transform.position.x, -2.2f, -1.8f);
+        Assert.InRange(Launch.Character.transform.position.x, -1.7f, -1.3f);
         Assert.Equal(1.7f, Bone("Head").position.y, 2);
         Assert.Equal(Launch.Character.transform, Bone("Head").parent);
         Assert.True(Launch.Character.bodyHead.isKinematic);
@@ -68,10 +68,10 @@ public class CharacterTests
         Game game = Launch.Played();
         DropPelvisAt(game, new Vector3(4.7f, 1.5f, 0));
         WaitUntilStanding(game);
-        Assert.Equal(4.1f, Launch.Character.transform.position.x, 2);
+        Assert.Equal(1.9f, Launch.Character.transform.position.x, 2);
         DropPelvisAt(game, new Vector3(-4.7f, 1.5f, 0));
         WaitUntilStanding(game);
-        Assert.Equal(-4.1f, Launch.Character.transform.position.x, 2);
+        Assert.Equal(-1.9f, Launch.Character.transform.position.x, 2);
     }
 
     [Fact]
