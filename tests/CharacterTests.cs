@@ -172,12 +172,18 @@ public class CharacterTests
         Launch.Run(game, "click SoundButton", "wait 1");
         Assert.Equal(0f, voice.volume);
         Launch.Character.Damage(1f);
-        Assert.False(voice.isPlaying);
+        Assert.True(voice.isPlaying);
+        Assert.Equal(0f, voice.volume);
+        for (int frame = 0; frame < 6000 && !Launch.Character.animation.IsPlaying("talk"); frame++) game.Frames(1);
+        float talkStart = Time.time;
+        while (Launch.Character.animation.IsPlaying("talk")) game.Frames(1);
+        Assert.Equal(2f, Time.time - talkStart, 1);
         Launch.Run(game, "quit");
         game = Launch.Start(prefs);
         Assert.False(Singleton<GuiSoundButton>.Instance.isSoundOn);
         Launch.Run(game, "click SoundButton");
         Launch.Character.Damage(1f);
         Assert.True(Launch.Character.GetComponent<AudioSource>().isPlaying);
+        Assert.True(Launch.Character.GetComponent<AudioSource>().volume > 0f);
     }
 }
