@@ -327,12 +327,12 @@ public static class Scene
         GuiTabController mainTabs = mainTabsGo.AddComponent<GuiTabController>();
         mainTabs.tabButtons = new GameObject[] { Button("WeaponsButton", storeWindow, mainTabsGo, "OnTabPressed"), Button("MoneyButton", storeWindow, mainTabsGo, "OnTabPressed"), Button("HeartsButton", storeWindow, mainTabsGo, "OnTabPressed") };
         GameObject weaponsPage = Obj("WeaponsPage", storeWindow);
-        GameObject heartsPage = Obj("HeartsPage", storeWindow);
-        mainTabs.pages = new GameObject[] { weaponsPage, Obj("MoneyPage", storeWindow), heartsPage };
+        GameObject heartsPage = Window("HeartsPage", storeWindow);
+        mainTabs.pages = new GameObject[] { weaponsPage, Window("MoneyPage", storeWindow), heartsPage };
         GameObject weaponTabsGo = Obj("WeaponTabs", weaponsPage);
         GuiTabController weaponTabs = weaponTabsGo.AddComponent<GuiTabController>();
         weaponTabs.tabButtons = new GameObject[] { Button("StuckButton", weaponsPage, weaponTabsGo, "OnTabPressed"), Button("BounceButton", weaponsPage, weaponTabsGo, "OnTabPressed"), Button("ShootButton", weaponsPage, weaponTabsGo, "OnTabPressed") };
-        GameObject stuckPage = Obj("StuckPage", weaponsPage), bouncePage = Obj("BouncePage", weaponsPage), shootPage = Obj("ShootPage", weaponsPage);
+        GameObject stuckPage = Obj("StuckPage", weaponsPage), bouncePage = Window("BouncePage", weaponsPage), shootPage = Window("ShootPage", weaponsPage);
         weaponTabs.pages = new GameObject[] { stuckPage, bouncePage, shootPage };
         UIDraggablePanel stuckDraggable = stuckPage.AddComponent<UIDraggablePanel>();
         GuiWeaponButton knifeButton = WeaponButton("KnifeButton", stuckPage, "knife", 50, false);
@@ -400,8 +400,8 @@ public static class Scene
         ragdoll.characterMiniGameMaterial = new Material("minigame");
         ragdoll.weapons = new WeaponFall[] { FallPrefab("FallKnife", prefabs, false), FallPrefab("FallBrick", prefabs, false) };
         ragdoll.buck = FallPrefab("Buck", prefabs, true);
-        ragdoll.groundParticle = Particle("GroundParticle", prefabs, true);
-        ragdoll.buckParticle = Particle("BuckParticle", prefabs, true);
+        ragdoll.groundParticle = Particle("GroundParticle", prefabs, false);
+        ragdoll.buckParticle = Particle("BuckParticle", prefabs, false);
 
         // The mini-game panel.
         GameObject panelRoot = Obj("PanelRoot", panelGo);

@@ -72,6 +72,9 @@ public class MiniGameTests
         Assert.Equal(0f, Launch.Character.currStrength % 20f);
         for (int i = 0; i < 60 && !Launch.Shows("ResultWindow"); i++) Launch.Run(game, "wait 1");
         Assert.True(Launch.Character.IsZeroStrength);
+        GameObject groundEffect = Game.Find("GroundParticle(Clone)");
+        Assert.InRange(groundEffect.transform.position.y, 0f, 0.2f);
+        Assert.Equal(0.2f, groundEffect.transform.position.z, 3);
         int score = int.Parse(Label("ScoreLabel").text);
         Launch.Run(game, "wait 1");
         Assert.Equal(score.ToString(), Label("ResultScoreLabel").text);

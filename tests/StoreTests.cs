@@ -29,6 +29,7 @@ public class StoreTests
         Assert.EndsWith(" 0 96", SdkLog.Lines[SdkLog.Lines.Count - 1]);
         Launch.Run(game, "click ShopButton");
         Assert.True(Launch.Shows("Store"));
+        Assert.Equal(new[] { "WeaponsPage", "StuckPage" }, System.Array.FindAll(new[] { "WeaponsPage", "MoneyPage", "HeartsPage", "StuckPage", "BouncePage", "ShootPage" }, Launch.Shows));
         Assert.False(Singleton<StoreController>.Instance.IsHideStore);
         Assert.EndsWith(" 0 125", SdkLog.Lines[SdkLog.Lines.Count - 1]);
         Launch.Run(game, "click HeartsButton");
