@@ -20,11 +20,6 @@ public class Game
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Engine.Reset();
-        GuiEventer.OnShowStore = null;
-        GuiEventer.OnShowPopupWindow = null;
-        GuiEventer.OnShwoMiniGamePanel = null;
-        GuiEventer.OnToMiniGame = null;
-        GuiEventer.OnOutMiniGame = null;
         SdkLog.Lines.Clear();
         PlayerPrefs.Open(prefsPath);
         UnityEngine.Random.InitState(seed);

@@ -148,6 +148,7 @@ public class CharacterAnimation : Singleton<CharacterAnimation> {
 
             m_currentClip = null;
             enabled = false;
+            m_isPlayPhrase = false;
         }
     }
     

@@ -48,7 +48,7 @@ public class CharacterGenerateDecals : MonoBehaviour
             CharacterSetYaw(0 + characterYawOffset);
         }
 
-        DecalSystem.SideDecal prevSide = DecalSystem.SideDecal.SD_FRONT;
+        DecalSystem.SideDecal? prevSide = null;
 
         foreach (Transform decalTarget in decalTargetParents)
         {

@@ -44,6 +44,13 @@ public class GuiMiniGamePanelController : MonoBehaviour {
         m_isDisabled = false;
 	}
 
+	void OnDestroy() {
+		GuiEventer.OnShowStore -= OnShowStore;
+		GuiEventer.OnShowPopupWindow -= OnShowPopupWindow;
+		GuiEventer.OnToMiniGame -= OnToMiniGame;
+		GuiEventer.OnOutMiniGame -= OnOutMiniGame;
+	}
+
 	// Use this for initialization
 	void Start () {
 		foreach(GameObject go in containObjects) {

@@ -63,6 +63,11 @@ public class GuiPopupWindow : MonoBehaviour {
 		GuiEventer.OnShwoMiniGamePanel += OnShwoMiniGamePanel;
 		GuiEventer.OnShowStore += OnShwoMiniGamePanel;
 	}
+
+	void OnDestroy() {
+		GuiEventer.OnShwoMiniGamePanel -= OnShwoMiniGamePanel;
+		GuiEventer.OnShowStore -= OnShwoMiniGamePanel;
+	}
 	// Update is called once per frame
 	void Update () {
 	

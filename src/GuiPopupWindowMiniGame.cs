@@ -66,6 +66,11 @@ public class GuiPopupWindowMiniGame : MonoBehaviour {
 		GuiEventer.OnShowStore += OnShwoMiniGamePanel;
 	}
 
+	void OnDestroy() {
+		GuiEventer.OnShwoMiniGamePanel -= OnShwoMiniGamePanel;
+		GuiEventer.OnShowStore -= OnShwoMiniGamePanel;
+	}
+
 	// Update is called once per frame
 	void Update () {
 	

@@ -30,6 +30,7 @@ public class InputController : Singleton<InputController>
             if (!m_isFocusUpdate)
             {
                 m_isFocus = IsFocus();
+                m_isFocusUpdate = true;
             }
 
             return m_isFocus;
@@ -39,6 +40,7 @@ public class InputController : Singleton<InputController>
         set
         {
             m_isFocus = value;
+            m_isFocusUpdate = true;
         }
     }
 
@@ -500,6 +502,12 @@ public class InputController : Singleton<InputController>
                                     }
                                     
                                     // убираем индекс тача
+                                    m_weaponTouchIndex = -1;
+                                }
+                                else
+                                if (touch.fingerId == m_weaponTouchIndex)
+                                {
+                                    // Weapon control was turned off while the finger was held.
                                     m_weaponTouchIndex = -1;
                                 }
                             }

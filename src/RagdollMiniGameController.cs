@@ -840,7 +840,7 @@ public class RagdollMiniGameController : MiniGameController
     private void OnBoughtHeart()
     {
         Singleton<StoreController>.Instance.HideStore(true);
-        if (popupWindowMessage.IsShowed == false)
+        if (popupWindowMessage.IsShowed == true)
         {
             popupWindowMessage.HideWindow(true);
         }

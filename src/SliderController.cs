@@ -107,11 +107,14 @@ public class SliderController : MonoBehaviour, ISlideSender
             }
             else
             {
-                // Any phase other than Moved ends the gesture, including Stationary, so a short
-                // pause mid-drag counts as a tap.
+                // Any phase other than Moved ends the gesture, including Stationary; it is a tap
+                // only if it never slid past minDistSlide.
                 m_isDown = false;
                 // Reports Input.mousePosition, not the touch position.
-                NotifyTap(Input.mousePosition);
+                if (!m_isSliding)
+                {
+                    NotifyTap(Input.mousePosition);
+                }
                 NotifySlideEnd(Input.mousePosition);
 
                 m_isSliding = false;

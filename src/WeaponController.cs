@@ -95,11 +95,12 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	}
 
 	public void OnSlideBegin(Vector3 pos) {
+		m_isSlideWeaponInit = false;
 	}
 
 	public void OnSlide(Vector3 startPos, Vector3 currPos, SliderTouch touch) {	
-		// Only one weapon is spawned per slide; m_isSlideWeaponInit is set below and is never
-		// reset in this class.
+		// Only one weapon is spawned per slide; m_isSlideWeaponInit is set below and cleared when
+		// the next slide begins.
 		if(!m_isSlideWeaponInit && !Singleton<InputController>.Instance.isFocus && enabled && character.charState != Character.CharState.CS_RAGDOLL_DRAG) {	
 			Vector3 currPosition = Camera.main.ScreenToWorldPoint(new Vector3(currPos.x, currPos.y, Camera.main.transform.position.z - targetWeapon.position.z));
 			currPosition.z = targetWeapon.position.z;
@@ -165,11 +166,11 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		string name = Singleton<SaveController>.Instance.GetWeaponName();
 		if(name != string.Empty) {
 			SetWeapon(name);
+		} else {
+			// With no saved weapon, the weapon named by setActiveWeaponNameOnStart is selected.
+			SetWeapon(setActiveWeaponNameOnStart);
 		}
 
-		// Set after SetWeapon, so a saved weapon equal to setActiveWeaponNameOnStart is still
-		// applied, but a later SetWeapon with that name is ignored.
-		m_currWeaponName = setActiveWeaponNameOnStart;
 		character.eventOnSlideOnChar += SlideOnChar;
 		sliderController.AddListener(this);
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: the scene's object lists, Awake/OnEnable/Start,
-// FixedUpdate with the physics step, Update, Invoke, coroutines, LateUpdate, deferred Destroy,
+// FixedUpdate with the physics step, Update, Invoke, coroutines, LateUpdate, deferred Destroy and OnDestroy,
 // messages by method name, application pause and quit. The host (example/) drives it frame by frame.
 using System;
 using System.Collections;
@@ -36,11 +36,8 @@ namespace UnityEngine
         /// <summary>Drops the whole scene and every engine state, as a new launch of the player.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in s_objects)
-            {
-                go.m_destroyed = true;
-                foreach (Component c in go.m_components) c.m_destroyed = true;
-            }
+            foreach (GameObject go in s_objects.ToArray())
+                if (!go.m_destroyed) DestroyTree(go);
             s_objects.Clear(); s_behaviours.Clear(); s_destroyQueue.Clear(); s_invokes.Clear(); s_coroutines.Clear();
             Errors.Clear();
             HasQuit = false;
@@ -206,6 +203,8 @@ namespace UnityEngine
         {
             foreach (Transform child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
             if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
+            foreach (Component c in go.m_components)
+                if (c is MonoBehaviour && ((MonoBehaviour)c).m_awoken && !c.m_destroyed) Call((MonoBehaviour)c, "OnDestroy", null);
             go.m_destroyed = true;
             foreach (Component c in go.m_components) c.m_destroyed = true;
         }

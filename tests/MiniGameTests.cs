@@ -38,6 +38,8 @@ public class MiniGameTests
         Launch.Run(game, "click CloseStoreButton", "click MiniGamePanelButton", "key escape", "key escape");
         Assert.True(Launch.Shows("QuitMessage"));
         Assert.False(Launch.Shows("RagdollMiniGameButton"));
+        Launch.Played();
+        Assert.All(GuiEventer.OnShowStore.GetInvocationList(), handler => Assert.True((Object)handler.Target != null));
     }
 
     [Fact]

@@ -23,6 +23,8 @@ public class WeaponTests
         Launch.Character.DestroyStuckWeapons();
         Launch.Run(game, "wait 0.1");
         Assert.Empty(Weapons());
+        Launch.Run(game, "swipe 100 300 180 300");
+        Assert.Equal(2, Weapons().Length);
     }
 
     [Fact]
