@@ -150,7 +150,7 @@ public class BriefingController : Singleton<BriefingController> {
         } else {
             if(m_wasBriefing) {
                 briefIndex = 6;
-                guiMiniGamePanelController.SetDisableInBriginf(true);
+                guiMiniGamePanelController.SetDisableInBriefing(true);
                 guiMiniGamePanelController.Show();
             } else {
                 briefIndex = 0;
@@ -172,10 +172,10 @@ public class BriefingController : Singleton<BriefingController> {
             
             brifings[briefIndex].SetActive(true);
             
-            Singleton<Character>.Instance.notyfiCharacterAttacked += OnCharAttacked;
+            Singleton<Character>.Instance.notifyCharacterAttacked += OnCharAttacked;
             charAttackCount = 0;
 
-            guiMiniGamePanelController.SetDisableInBriginf(true);
+            guiMiniGamePanelController.SetDisableInBriefing(true);
             
             Singleton<StoreController>.Instance.weaponTabController.SelectTab("StuckButton");
             
@@ -216,7 +216,7 @@ public class BriefingController : Singleton<BriefingController> {
             }
             break;
             case 6: {
-                guiMiniGamePanelController.SetDisableInBriginf(true);
+                guiMiniGamePanelController.SetDisableInBriefing(true);
                 guiMiniGamePanelController.Show();
             }
             break;
@@ -254,7 +254,7 @@ public class BriefingController : Singleton<BriefingController> {
             if(charAttackCount == 3) {
                 Singleton<Character>.Instance.Damage(100f);
                 Singleton<WeaponController>.Instance.enabled = false;
-                Singleton<Character>.Instance.notyfiCharacterAttacked -= OnCharAttacked;
+                Singleton<Character>.Instance.notifyCharacterAttacked -= OnCharAttacked;
                 NextBriefing();
             }
 
@@ -276,7 +276,7 @@ public class BriefingController : Singleton<BriefingController> {
     }
     
     public void EndBriefing() {
-       guiMiniGamePanelController.SetDisableInBriginf(false);
+       guiMiniGamePanelController.SetDisableInBriefing(false);
        briefIndex = -1;
        Singleton<MoneyBar>.Instance.clickEnabled = true;
        Singleton<HeartButton>.Instance.clickEnabled = true;
@@ -331,7 +331,7 @@ public class BriefingController : Singleton<BriefingController> {
     /// </summary>
     public void OnPuchMiniGame() {
         if(briefIndex == 6) {
-           guiMiniGamePanelController.SetDisableInBriginf(false);
+           guiMiniGamePanelController.SetDisableInBriefing(false);
            guiMiniGamePanelController.Hide();
            EndBriefing();
         }

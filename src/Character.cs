@@ -22,7 +22,7 @@ public class Character : Singleton<Character> {
     public OnSlideOnCharDelegate eventOnSlideOnChar;
 
     public delegate void OnCharacterAttackedDelegate();
-    public OnCharacterAttackedDelegate notyfiCharacterAttacked;
+    public OnCharacterAttackedDelegate notifyCharacterAttacked;
 
     public Rigidbody[] ragdollRigidBodies;
     public Rigidbody bodyHead;
@@ -85,7 +85,7 @@ public class Character : Singleton<Character> {
     void Start() {
         CharacterGenerateDecals generateDecals = GetComponent<CharacterGenerateDecals>();
         if (generateDecals) {
-            generateDecals.GenerageDecals();
+            generateDecals.GenerateDecals();
         }
         SetAnimState(CharAnimState.CAS_IDLE, 0f);
     }
@@ -204,8 +204,8 @@ public class Character : Singleton<Character> {
 
     public void Damage(float damage) {
         bool isDied = LoseStrength(damage);
-        if (notyfiCharacterAttacked != null) {
-            notyfiCharacterAttacked();
+        if (notifyCharacterAttacked != null) {
+            notifyCharacterAttacked();
         }
         if (isDied) {
             EnableRestablishState(true);

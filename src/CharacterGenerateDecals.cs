@@ -27,7 +27,7 @@ public class CharacterGenerateDecals : MonoBehaviour
     /// Bakes the decals placed as children of decalTargetParents onto the model, each rendered from
     /// a fixed orthographic camera view, then restores the game camera.
     /// </summary>
-    public void GenerageDecals()
+    public void GenerateDecals()
     {
         m_sizeRandom = 0.012f;
         m_character = GetComponent<Character>();
@@ -102,10 +102,10 @@ public class CharacterGenerateDecals : MonoBehaviour
         
         // The game camera is restored from the object tagged CameraTarget, which is then
         // destroyed, so a second call finds no such object.
-        GameObject camerTarget = GameObject.FindGameObjectWithTag("CameraTarget");
-        CameraInit cameraInit = camerTarget.GetComponent<CameraInit>();
-        Camera.main.transform.position = camerTarget.transform.position;
-        Camera.main.transform.eulerAngles = camerTarget.transform.eulerAngles;
+        GameObject cameraTarget = GameObject.FindGameObjectWithTag("CameraTarget");
+        CameraInit cameraInit = cameraTarget.GetComponent<CameraInit>();
+        Camera.main.transform.position = cameraTarget.transform.position;
+        Camera.main.transform.eulerAngles = cameraTarget.transform.eulerAngles;
         Camera.main.orthographic = false;
 
         if (cameraInit)
@@ -113,7 +113,7 @@ public class CharacterGenerateDecals : MonoBehaviour
             Camera.main.fieldOfView = cameraInit.fieldOfView;
         }
 
-        Destroy(camerTarget.gameObject);
+        Destroy(cameraTarget.gameObject);
     }
     
     public void GenerateDecalFromTransforms(Transform[] targets, Transform boneTarget, DecalSystem.SideDecal typeSide) {

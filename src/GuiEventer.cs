@@ -5,14 +5,14 @@ using UnityEngine;
 /// listeners run Awake or Start.
 /// </summary>
 public class GuiEventer : MonoBehaviour {
-	public delegate void OnShwoStoreDelegate();
-	public static OnShwoStoreDelegate OnShowStore;
+	public delegate void OnShowStoreDelegate();
+	public static OnShowStoreDelegate OnShowStore;
 
-	public delegate void OnShwoPopupWindowDelegate();
-	public static OnShwoPopupWindowDelegate OnShowPopupWindow;
+	public delegate void OnShowPopupWindowDelegate();
+	public static OnShowPopupWindowDelegate OnShowPopupWindow;
 
-	public delegate void OnShwoMiniGamePanelDelegate();
-	public static OnShwoMiniGamePanelDelegate OnShwoMiniGamePanel;
+	public delegate void OnShowMiniGamePanelDelegate();
+	public static OnShowMiniGamePanelDelegate OnShowMiniGamePanel;
 
 	public delegate void OnToMiniGameDelegate();
 	public static OnToMiniGameDelegate OnToMiniGame;

@@ -116,9 +116,9 @@ public class GuiMiniGamePanelController : MonoBehaviour {
 			go.SetActive(true);
 		}
 		base.enabled = true;
-		if(GuiEventer.OnShwoMiniGamePanel != null) {
+		if(GuiEventer.OnShowMiniGamePanel != null) {
 			// Closes the pop-up windows, which subscribe to this event.
-			GuiEventer.OnShwoMiniGamePanel();
+			GuiEventer.OnShowMiniGamePanel();
 		}
 
 		if(springPanel != null) {
@@ -141,7 +141,7 @@ public class GuiMiniGamePanelController : MonoBehaviour {
 	/// While disabled, the panel ignores touches, store and pop-up events, and its colliders stop
 	/// taking input.
 	/// </summary>
-	public void SetDisableInBriginf(bool state) {
+	public void SetDisableInBriefing(bool state) {
 		m_isDisabled = state;
 
 		if(m_isDisabled) {

@@ -60,20 +60,20 @@ public class GuiPopupWindow : MonoBehaviour {
 		Vector3 targetPosition = transform.localPosition;
 		targetPosition.y = 0;
 		transform.localPosition = targetPosition;
-		GuiEventer.OnShwoMiniGamePanel += OnShwoMiniGamePanel;
-		GuiEventer.OnShowStore += OnShwoMiniGamePanel;
+		GuiEventer.OnShowMiniGamePanel += OnShowMiniGamePanel;
+		GuiEventer.OnShowStore += OnShowMiniGamePanel;
 	}
 
 	void OnDestroy() {
-		GuiEventer.OnShwoMiniGamePanel -= OnShwoMiniGamePanel;
-		GuiEventer.OnShowStore -= OnShwoMiniGamePanel;
+		GuiEventer.OnShowMiniGamePanel -= OnShowMiniGamePanel;
+		GuiEventer.OnShowStore -= OnShowMiniGamePanel;
 	}
 	// Update is called once per frame
 	void Update () {
 	
 	}
 
-	public void OnShwoMiniGamePanel() {
+	public void OnShowMiniGamePanel() {
 		HideWindow();
 	}
 

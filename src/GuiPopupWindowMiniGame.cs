@@ -62,13 +62,13 @@ public class GuiPopupWindowMiniGame : MonoBehaviour {
 		m_isShowed = true;
 		CloseWindow();
 
-		GuiEventer.OnShwoMiniGamePanel += OnShwoMiniGamePanel;
-		GuiEventer.OnShowStore += OnShwoMiniGamePanel;
+		GuiEventer.OnShowMiniGamePanel += OnShowMiniGamePanel;
+		GuiEventer.OnShowStore += OnShowMiniGamePanel;
 	}
 
 	void OnDestroy() {
-		GuiEventer.OnShwoMiniGamePanel -= OnShwoMiniGamePanel;
-		GuiEventer.OnShowStore -= OnShwoMiniGamePanel;
+		GuiEventer.OnShowMiniGamePanel -= OnShowMiniGamePanel;
+		GuiEventer.OnShowStore -= OnShowMiniGamePanel;
 	}
 
 	// Update is called once per frame
@@ -77,7 +77,7 @@ public class GuiPopupWindowMiniGame : MonoBehaviour {
 	}
 
 
-	public void OnShwoMiniGamePanel() {
+	public void OnShowMiniGamePanel() {
 		CloseWindow();
 	}
 	/// <summary>

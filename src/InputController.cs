@@ -75,9 +75,9 @@ public class InputController : Singleton<InputController>
 
     int m_weaponTouchIndex;                         // хранит индекс тача, который нанесли в районе инструментов
 
-    int m_rabdolDragTouchIndex;                     // хранитс€ индекс тача, если тянем за рэгдол
+    int m_ragdollDragTouchIndex;                    // хранитс€ индекс тача, если тянем за рэгдол
 
-    List<int> m_ragdolDragTouches = new List<int>();    // список рэгдолов, которые тащит
+    List<int> m_ragdollDragTouches = new List<int>();   // список рэгдолов, которые тащит
 
     List<int> m_shotWeaponTouches = new List<int>();        // айдишники тачей, загрузивших оружие, стрел€ющее раз в какой-то промежуток времени
     Vector3 m_weaponTouchBeganPos;                  // позици€ тача, при должной дистанции полета которой выстреливает оружие
@@ -115,7 +115,7 @@ public class InputController : Singleton<InputController>
         m_isShotWeaponInit = false;
         m_weaponTouchIndex = -1;
         m_slapTouchIndex = -1;
-        m_rabdolDragTouchIndex = -1;
+        m_ragdollDragTouchIndex = -1;
 	}
 
     void Update()
@@ -362,7 +362,7 @@ public class InputController : Singleton<InputController>
                                         {
                                             // Despite the name, this holds a fingerId, not an
                                             // array index.
-                                            m_rabdolDragTouchIndex = touch.fingerId;
+                                            m_ragdollDragTouchIndex = touch.fingerId;
 
                                             m_character.SetState(Character.CharState.CS_RAGDOLL_DRAG);
                                             isRagdoll = true;
@@ -426,10 +426,10 @@ public class InputController : Singleton<InputController>
                                 // start it.
                                 m_slapTouchIndex = -1;
 
-                                if (m_rabdolDragTouchIndex == touch.fingerId)
+                                if (m_ragdollDragTouchIndex == touch.fingerId)
                                 {
                                     m_character.SetState(Character.CharState.CS_RAGDOLL_FREE);
-                                    m_rabdolDragTouchIndex = -1;
+                                    m_ragdollDragTouchIndex = -1;
                                 }
                                 else
                                 if (isWeaponControlEnabled && touch.fingerId == m_weaponTouchIndex)
@@ -467,7 +467,7 @@ public class InputController : Singleton<InputController>
                                                     // m_isInitWeapon проверка полеза дл€ того, чтобы не захватилось 2 Touches при взаимодействии
                                                     // с 2-м ninja. хак на случай, когда попадаем в data, где s2d не подключен, и там тач не тер€етс€,
                                                     // и далее проверка touchCount =3, при нажатии на кнопку IMA
-                                                    if (!m_isInitWeapon || m_rabdolDragTouchIndex >= 0)
+                                                    if (!m_isInitWeapon || m_ragdollDragTouchIndex >= 0)
                                                     {
                                                         m_weaponController.InitWeapon(touch.position, m_weaponTouchBeganPos);
                                                         m_isInitWeapon = true;
@@ -490,7 +490,7 @@ public class InputController : Singleton<InputController>
                                                 // m_isInitWeapon проверка полеза дл€ того, чтобы не захватилось 2 Touches при взаимодействии
                                                 // с 2-м ninja. хак на случай, когда попадаем в data, где s2d не подключен, и там тач не тер€етс€,
                                                 // и далее проверка touchCount =3, при нажатии на кнопку IMA
-                                                if (!m_isInitWeapon || m_rabdolDragTouchIndex >= 0)
+                                                if (!m_isInitWeapon || m_ragdollDragTouchIndex >= 0)
                                                 {
                                                     // ký£амещаем оружие на драг тача и позицию его отката (при нажатии)
                                                     m_weaponController.InitWeapon(touch.position);
@@ -517,7 +517,7 @@ public class InputController : Singleton<InputController>
                         case TouchPhase.Stationary:
                             {
                                 // взаимодействие с объектами
-                                if (m_rabdolDragTouchIndex == touch.fingerId)
+                                if (m_ragdollDragTouchIndex == touch.fingerId)
                                 {
                                     if (isRagdollControlEnabled)
                                     {

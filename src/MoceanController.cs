@@ -4,7 +4,7 @@ public class MoceanController : Singleton<MoceanController> {
 	
 	public Camera uiCamera;
 	
-	private int m_banerIndex;
+	private int m_bannerIndex;
 	private bool m_isInitialised;
 	private int posYOnStore;
 	private int posYWithoutStore;
@@ -23,7 +23,7 @@ public class MoceanController : Singleton<MoceanController> {
 		posYOnStore = System.Convert.ToInt32(on.y);
 		posYWithoutStore = System.Convert.ToInt32(without.y);
 		
-		m_banerIndex = Mocean.Init(49553, 186148, 0, 77, 30);
+		m_bannerIndex = Mocean.Init(49553, 186148, 0, 77, 30);
 		// Kill and both reposition methods do nothing until this is set.
 		m_isInitialised = true;
 		
@@ -35,7 +35,7 @@ public class MoceanController : Singleton<MoceanController> {
 	public void Kill () {
 		if (isEnabled && m_isInitialised) {
 		
-		Mocean.Kill(m_banerIndex);
+		Mocean.Kill(m_bannerIndex);
 		}
 	}
 	
@@ -47,13 +47,13 @@ public class MoceanController : Singleton<MoceanController> {
 	
 	public void ShowWhenOpenStore() {
 		if (isEnabled && m_isInitialised) {
-		Mocean.Reposition(m_banerIndex, 0, posYOnStore);
+		Mocean.Reposition(m_bannerIndex, 0, posYOnStore);
 		}
 	}
 	
 	public void ShowWhenCloseStore() {
 		if (isEnabled && m_isInitialised) {
-		Mocean.Reposition(m_banerIndex, 0, posYWithoutStore);
+		Mocean.Reposition(m_bannerIndex, 0, posYWithoutStore);
 		}
 	}
 }

@@ -74,8 +74,8 @@ public class RagdollMiniGameController : MiniGameController
 
     private Vector3 m_currentScreenPosition;
 
-    private float m_defaulHeadMass;
-    private float m_startStrenght;
+    private float m_defaultHeadMass;
+    private float m_startStrength;
     private Vector3 m_sourceGravity;
 
     private Vector3 m_positionWeapon;
@@ -416,7 +416,7 @@ public class RagdollMiniGameController : MiniGameController
             m_isZeroStrengthBeforeGame = false;
         }
 
-        m_startStrenght = Singleton<Character>.Instance.currStrength;
+        m_startStrength = Singleton<Character>.Instance.currStrength;
         SetHeartBar(Singleton<Character>.Instance.currStrength);
     }
 
@@ -525,7 +525,7 @@ public class RagdollMiniGameController : MiniGameController
     /// </summary>
     public override void OnToMiniGame()
     {
-        m_defaulHeadMass = Singleton<Character> .Instance.GetBodyHead().mass;
+        m_defaultHeadMass = Singleton<Character> .Instance.GetBodyHead().mass;
         Singleton<Character> .Instance.GetBodyHead().mass = headMass;
         Singleton<Character>.Instance.enabled = false;
         Singleton<Character>.Instance.CharacterAnimation.Stop();
@@ -622,7 +622,7 @@ public class RagdollMiniGameController : MiniGameController
         // stack duplicate handlers.
         Singleton<Character>.Instance.enabled = true;
         Singleton<Character>.Instance.CharacterAnimation.InitTime(0);
-        Singleton<Character>.Instance.GetBodyHead().mass = m_defaulHeadMass;
+        Singleton<Character>.Instance.GetBodyHead().mass = m_defaultHeadMass;
         jointObject.jointDrag.connectedBody = null;
         jointObject.time = 100;
         Singleton<Character>.Instance.BodiesSetDefaultParametres();

@@ -25,7 +25,7 @@ public class ScreenColliders : Singleton<ScreenColliders> {
         return top.bounds.min.y;
     }
 
-    public Vector3 CorrectPoisition(Vector3 pos, float marginLeft, float marginRight, float marginTop) {
+    public Vector3 CorrectPosition(Vector3 pos, float marginLeft, float marginRight, float marginTop) {
         pos.x = Mathf.Clamp(pos.x, MinPositionX() + marginRight, MaxPositionX() - marginLeft);
         pos.y = Mathf.Min(pos.y, MaxPositionY() - marginTop);
         return pos;

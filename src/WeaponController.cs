@@ -113,18 +113,18 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 			// Slides that start too close to the character spawn nothing, and shoot-type weapons
 			// never spawn from a slide.
 			if(m_currWeaponPrefab != null && m_currWeaponPrefab.type != Weapon.WeaponType.WT_SHOOT && distSlide > minDistToCharacter) {
-				Vector3 directoin = (currPosition - startPosition).normalized;
+				Vector3 direction = (currPosition - startPosition).normalized;
 				Vector3 increaseForce = new Vector3(0, 0, 0);
 
 				// A purely vertical swipe gets a small positive x, so the launch direction always
 				// has a nonzero sideways part.
-				if(directoin.y >= 1 || directoin.y <= -1) {
-					if(directoin.x <= 0) {
-						directoin.x = 0.02f;
+				if(direction.y >= 1 || direction.y <= -1) {
+					if(direction.x <= 0) {
+						direction.x = 0.02f;
 					}
 				}
 
-				Weapon weapon = InitWeapon(startPosition, directoin, increaseForce, false);
+				Weapon weapon = InitWeapon(startPosition, direction, increaseForce, false);
 				// Converts the touch's begin point to world space in place, so the weapon receives
 				// a world-space touch.
 				touch.beginPos = Camera.main.ScreenToWorldPoint(new Vector3(touch.beginPos.x, touch.beginPos.y, Camera.main.transform.position.z - targetWeapon.position.z));
@@ -223,7 +223,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	/// </summary>
 	public Weapon InitWeapon(Vector3 position, Vector3 direction, Vector3 increaseForce, bool isAddForce = true) {
 		Weapon weapon = null;
-		position =  Singleton<ScreenColliders>.Instance.CorrectPoisition(position, marginBorderLeft, marginBorderRight,marginBorderTop);
+		position =  Singleton<ScreenColliders>.Instance.CorrectPosition(position, marginBorderLeft, marginBorderRight,marginBorderTop);
 		Weapon newWeapon = m_currWeaponPrefab.InitWeapon(position, direction, increaseForce, isAddForce);
 		weapon = newWeapon;
 		
@@ -239,19 +239,19 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		Vector3 slipperPos  = Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, Camera.main.transform.position.z - targetWeapon.position.z));
 		slipperPos.z = targetWeapon.position.z;
 		
-		Vector3 targetPoisition = targetWeapon.position;
-		Vector3 directoin = (targetPoisition - slipperPos).normalized;
+		Vector3 targetPosition = targetWeapon.position;
+		Vector3 direction = (targetPosition - slipperPos).normalized;
 		float distToSlipper = Vector3.Distance(slipperPos, targetWeapon.position);
 		Vector3 increaseForce = new Vector3(0, 0, 0);
 		increaseForce.y += distToSlipper * Random.Range(35f, 45f);
-		if(directoin.y >= 1 || directoin.y <= -1) {
-			if(directoin.x <= 0) {
-				directoin.x = 0.02f;
+		if(direction.y >= 1 || direction.y <= -1) {
+			if(direction.x <= 0) {
+				direction.x = 0.02f;
 			}
 		}
 		
-		slipperPos = Singleton<ScreenColliders>.Instance.CorrectPoisition(slipperPos, marginBorderLeft, marginBorderRight, marginBorderTop);
-		Weapon newSWeapon = m_currWeaponPrefab.InitWeapon(slipperPos, directoin, increaseForce, true);
+		slipperPos = Singleton<ScreenColliders>.Instance.CorrectPosition(slipperPos, marginBorderLeft, marginBorderRight, marginBorderTop);
+		Weapon newSWeapon = m_currWeaponPrefab.InitWeapon(slipperPos, direction, increaseForce, true);
 
 		weapon = newSWeapon;
 
@@ -271,19 +271,19 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		Vector3 beginSlipperPos  = Camera.main.ScreenToWorldPoint(new Vector3(beginPos.x, beginPos.y, Camera.main.transform.position.z - targetWeapon.position.z));
 		beginSlipperPos.z = targetWeapon.position.z;
 
-		Vector3 targetPoisition = targetWeapon.position;
-		Vector3 directoin = (slipperPos  - beginSlipperPos).normalized;
+		Vector3 targetPosition = targetWeapon.position;
+		Vector3 direction = (slipperPos  - beginSlipperPos).normalized;
 		float distToSlipper = Vector3.Distance(slipperPos , targetWeapon.position);
 		Vector3 increaseForce = new Vector3(0, 0, 0);
 		increaseForce.y += distToSlipper * Random.Range(35f, 45f);
-		if(directoin.y >= 1 || directoin.y <= -1) {
-			if(directoin.x <= 0) {
-				directoin.x = 0.02f;
+		if(direction.y >= 1 || direction.y <= -1) {
+			if(direction.x <= 0) {
+				direction.x = 0.02f;
 			}
 		}
 		
-		beginSlipperPos = Singleton<ScreenColliders>.Instance.CorrectPoisition(beginSlipperPos, marginBorderLeft, marginBorderRight, marginBorderTop);
-		Weapon newSWeapon = m_currWeaponPrefab.InitWeapon(beginSlipperPos, directoin, increaseForce, true);
+		beginSlipperPos = Singleton<ScreenColliders>.Instance.CorrectPosition(beginSlipperPos, marginBorderLeft, marginBorderRight, marginBorderTop);
+		Weapon newSWeapon = m_currWeaponPrefab.InitWeapon(beginSlipperPos, direction, increaseForce, true);
 
 		weapon = newSWeapon;
 
@@ -298,7 +298,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		if(m_currWeaponPrefab != null) {
 			if(m_currWeaponPrefab.type == Weapon.WeaponType.WT_SHOOT) {
 				Vector3 weaponPosition = Camera.main.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, Camera.main.transform.position.z - targetWeapon.position.z));
-				weaponPosition = Singleton<ScreenColliders>.Instance.CorrectPoisition(weaponPosition, marginShotWeaponBorderLeft, marginShotWeaponBorderRight,marginShotWeaponBorderTop);
+				weaponPosition = Singleton<ScreenColliders>.Instance.CorrectPosition(weaponPosition, marginShotWeaponBorderLeft, marginShotWeaponBorderRight,marginShotWeaponBorderTop);
 				m_shotWeapon.gameObject.transform.position = weaponPosition;
 			}
 		}
@@ -336,7 +336,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 			m_shotWeapon.gameObject.SetActive(true);
 		}
 
-		weaponPosition = Singleton<ScreenColliders>.Instance.CorrectPoisition(weaponPosition, marginShotWeaponBorderLeft, marginShotWeaponBorderRight ,marginShotWeaponBorderTop);
+		weaponPosition = Singleton<ScreenColliders>.Instance.CorrectPosition(weaponPosition, marginShotWeaponBorderLeft, marginShotWeaponBorderRight ,marginShotWeaponBorderTop);
 
 		// Keeps the weapon at or above world y 0.45 after margin clamping.
 		if(weaponPosition.y < 0.45f) {
@@ -358,7 +358,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 			}
 		}
 
-		Vector3 directoin = (slipperPos - weaponPosition).normalized;
+		Vector3 direction = (slipperPos - weaponPosition).normalized;
 		if(immediatelySet) {
 			m_shotWeapon.gameObject.transform.position = weaponPosition;
 		}
@@ -368,7 +368,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 			m_shotWeapon.gameObject.transform.position = Vector3.Lerp(m_shotWeapon.gameObject.transform.position, weaponPosition, Time.deltaTime * 5);
 		}
 		
-		m_shotWeapon.gameObject.transform.forward = directoin;
+		m_shotWeapon.gameObject.transform.forward = direction;
 
 		m_shotWeapon.Shotting();
 	}
