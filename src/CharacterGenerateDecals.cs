@@ -43,8 +43,6 @@ public class CharacterGenerateDecals : MonoBehaviour
             Camera.main.orthographic = true;
             Camera.main.orthographicSize = 0.5f;
             Camera.main.transform.position = pos;
-            
-            Vector3 head = Camera.main.transform.forward;
             CharacterSetYaw(0 + characterYawOffset);
         }
 

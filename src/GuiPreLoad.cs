@@ -79,8 +79,7 @@ public class GuiPreLoad : MonoBehaviour {
 
 		if(!m_isCoreGUILoaded) {
 			if(prefabCoreGui != null) {
-				GameObject go = (GameObject)Instantiate(prefabCoreGui);
-
+				Instantiate(prefabCoreGui);
 			}
 			m_isCoreGUILoaded = true;
 		}

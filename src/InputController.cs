@@ -261,8 +261,8 @@ public class InputController : Singleton<InputController>
                     // тач был просто по колизии, не по драгу
                     // делаю проверку, потому что не нужно запускать стрелу по владению тачу
 
-                    Weapon currentWeapon0 = m_weaponController.GetCurrentWeapon();
-                    if (!isFocus && currentWeapon0 != null && currentWeapon0.type != Weapon.WeaponType.WT_SHOOT)
+                    Weapon currentWeapon = m_weaponController.GetCurrentWeapon();
+                    if (!isFocus && currentWeapon != null && currentWeapon.type != Weapon.WeaponType.WT_SHOOT)
                     {
                         m_weaponController.InitWeapon(Input.mousePosition);
                     }
@@ -274,10 +274,10 @@ public class InputController : Singleton<InputController>
             if (Input.GetMouseButton(0))
             {
                 {
-                    Weapon currentWeapon1 = m_weaponController.GetCurrentWeapon();
-                    if (currentWeapon1 != null)
+                    Weapon currentWeapon = m_weaponController.GetCurrentWeapon();
+                    if (currentWeapon != null)
                     {
-                        if (currentWeapon1.type == Weapon.WeaponType.WT_SHOOT)
+                        if (currentWeapon.type == Weapon.WeaponType.WT_SHOOT)
                         {
                             if (m_isShotWeaponInit)
                             {
@@ -382,14 +382,14 @@ public class InputController : Singleton<InputController>
                             // throw or shot.
                             if (!m_weaponController.IsClosePositionToChar(touch.position))
                             {
-                                Weapon currentWeapon0 = m_weaponController.GetCurrentWeapon();
+                                Weapon currentWeapon = m_weaponController.GetCurrentWeapon();
 
                                 bool isShootWeapon = false;
                                 // Only one finger owns the weapon at a time; later presses do not
                                 // take it over until it is released.
                                 if (m_weaponTouchIndex == -1)
                                 {
-                                    if (currentWeapon0 != null && currentWeapon0.type == Weapon.WeaponType.WT_SHOOT)
+                                    if (currentWeapon != null && currentWeapon.type == Weapon.WeaponType.WT_SHOOT)
                                     {
                                         m_weaponController.ShotWeaponUpdate(touch.position, true);
                                         m_weaponTouchIndex = touch.fingerId;

@@ -222,12 +222,8 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	/// weapon.
 	/// </summary>
 	public Weapon InitWeapon(Vector3 position, Vector3 direction, Vector3 increaseForce, bool isAddForce = true) {
-		Weapon weapon = null;
 		position =  Singleton<ScreenColliders>.Instance.CorrectPosition(position, marginBorderLeft, marginBorderRight,marginBorderTop);
-		Weapon newWeapon = m_currWeaponPrefab.InitWeapon(position, direction, increaseForce, isAddForce);
-		weapon = newWeapon;
-		
-		return weapon;
+		return m_currWeaponPrefab.InitWeapon(position, direction, increaseForce, isAddForce);
 	}
 
 	/// <summary>
@@ -235,7 +231,6 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	/// units times 35 to 45 gives 70 to 90.
 	/// </summary>
 	public Weapon InitWeapon(Vector3 position) {
-		Weapon weapon = null;
 		Vector3 slipperPos  = Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, Camera.main.transform.position.z - targetWeapon.position.z));
 		slipperPos.z = targetWeapon.position.z;
 		
@@ -251,11 +246,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		}
 		
 		slipperPos = Singleton<ScreenColliders>.Instance.CorrectPosition(slipperPos, marginBorderLeft, marginBorderRight, marginBorderTop);
-		Weapon newSWeapon = m_currWeaponPrefab.InitWeapon(slipperPos, direction, increaseForce, true);
-
-		weapon = newSWeapon;
-
-		return weapon;
+		return m_currWeaponPrefab.InitWeapon(slipperPos, direction, increaseForce, true);
 	}
 
 	
@@ -264,14 +255,12 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	/// force scales with distance from the end point to the target.
 	/// </summary>
 	public Weapon InitWeapon(Vector3 position, Vector3 beginPos) {
-		Weapon weapon = null;
 		Vector3 slipperPos  = Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, Camera.main.transform.position.z - targetWeapon.position.z));
 		slipperPos.z = targetWeapon.position.z;
 		
 		Vector3 beginSlipperPos  = Camera.main.ScreenToWorldPoint(new Vector3(beginPos.x, beginPos.y, Camera.main.transform.position.z - targetWeapon.position.z));
 		beginSlipperPos.z = targetWeapon.position.z;
 
-		Vector3 targetPosition = targetWeapon.position;
 		Vector3 direction = (slipperPos  - beginSlipperPos).normalized;
 		float distToSlipper = Vector3.Distance(slipperPos , targetWeapon.position);
 		Vector3 increaseForce = new Vector3(0, 0, 0);
@@ -283,11 +272,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		}
 		
 		beginSlipperPos = Singleton<ScreenColliders>.Instance.CorrectPosition(beginSlipperPos, marginBorderLeft, marginBorderRight, marginBorderTop);
-		Weapon newSWeapon = m_currWeaponPrefab.InitWeapon(beginSlipperPos, direction, increaseForce, true);
-
-		weapon = newSWeapon;
-
-		return weapon;
+		return m_currWeaponPrefab.InitWeapon(beginSlipperPos, direction, increaseForce, true);
 	}
 
 	/// <summary>
