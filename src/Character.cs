@@ -186,12 +186,12 @@ public class Character : Singleton<Character> {
     /// <summary>
     /// Pushes the standing character sideways the way the finger went and hurts it as Damage does.
     /// </summary>
-    public bool DoSlap(bool isRightToLeft, Vector3 screenPos) {
+    public bool DoSlap(bool isLeftToRight, Vector3 screenPos) {
         if (!isSlapped || charState != CharState.CS_STAND) {
             return false;
         }
         SetState(CharState.CS_RAGDOLL_FREE);
-        Vector3 side = Camera.main.transform.right * (isRightToLeft ? slapSpeed : -slapSpeed);
+        Vector3 side = Camera.main.transform.right * (isLeftToRight ? slapSpeed : -slapSpeed);
         foreach (Rigidbody rb in ragdollRigidBodies) {
             rb.velocity = side + Vector3.up * slapSpeed * 0.5f;
         }

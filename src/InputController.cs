@@ -561,17 +561,16 @@ public class InputController : Singleton<InputController>
                                             {
                                                 // определ€ем тач по ниньзю
                                                 // берем x позицию директиона, она будет положительной, когда тач идет вправо.
-                                                bool isRightToLeft = false;
+                                                bool isLeftToRight = false;
                                                 Vector3 direction = ((Vector3)touch.position - m_weaponTouchBeganPos).normalized;
                                                 // direction.x greater than 0 means the finger moved
-                                                // right, so isRightToLeft is true for a
-                                                // left-to-right swipe.
+                                                // right.
                                                 if (direction.x > 0)
                                                 {
-                                                    isRightToLeft = true;
+                                                    isLeftToRight = true;
                                                 }
 
-                                                if (m_character.DoSlap(isRightToLeft, touch.position))
+                                                if (m_character.DoSlap(isLeftToRight, touch.position))
                                                 {
                                                     // The slap finger is cleared only when DoSlap
                                                     // accepts it; a refused swipe can still slap later
