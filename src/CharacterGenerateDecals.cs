@@ -43,6 +43,7 @@ public class CharacterGenerateDecals : MonoBehaviour
             Camera.main.orthographic = true;
             Camera.main.orthographicSize = 0.5f;
             Camera.main.transform.position = pos;
+            
             CharacterSetYaw(0 + characterYawOffset);
         }
 
